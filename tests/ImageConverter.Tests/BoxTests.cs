@@ -13,8 +13,7 @@ namespace ImageConverter.Tests
     {
         /// <summary>
         /// Runs act on this thread while a timer reads each box that it opens, as "caption: text"
-        /// (Mono keeps the text in msgbox_text),
-        /// and presses the named button on it.
+        /// (Mono keeps the text in msgbox_text), and presses the named button on it.
         /// </summary>
         internal static List<string> Answer(string button, Action act)
         {
