@@ -54,10 +54,10 @@ namespace ImageConverter
                 requestStream = rs.GetResponseStream();
                 StreamReader sr = new StreamReader(requestStream);
                 responseString = sr.ReadToEnd();
-                object response = JsonConvert.DeserializeObject<object>(responseString);
                 sr.Close();
                 requestStream.Close();
                 rs.Close();
+                object response = JsonConvert.DeserializeObject<object>(responseString);
                 return response;
             }
             catch
