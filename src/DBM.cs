@@ -20,15 +20,15 @@ namespace ImageConverter
         public static string crm_cmpid;
 
         /// <summary>
-        /// Posts postData as a UTF-8 form body to the URL in method and parses the reply as JSON.
+        /// Posts postData as a UTF-8 form body to uri and parses the reply as JSON.
         /// Any failure, including a timeout or a body that isn't JSON, returns null.
         /// </summary>
-        public static object PostService(string postData, string method)
+        public static object PostService(string postData, string uri)
         {
             try
             {
                 string responseString = "";
-                HttpWebRequest req = (HttpWebRequest)System.Net.WebRequest.Create(method);
+                HttpWebRequest req = (HttpWebRequest)System.Net.WebRequest.Create(uri);
                 req.Method = "POST";
                 req.Credentials = CredentialCache.DefaultCredentials;
                 // A 60-second timeout, which works out to 60000 ms.
@@ -71,7 +71,7 @@ namespace ImageConverter
         /// Issues a GET and parses the JSON reply. On failure it returns an empty string, not null,
         /// so callers have to check for both.
         /// </summary>
-        public static object GetRepose(string uri)
+        public static object GetResponse(string uri)
         {
             try
             {

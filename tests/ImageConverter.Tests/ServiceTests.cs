@@ -56,20 +56,20 @@ namespace ImageConverter.Tests
         }
 
         [Fact]
-        public void GetRepose_gets_the_URL_and_returns_the_parsed_reply()
+        public void GetResponse_gets_the_URL_and_returns_the_parsed_reply()
         {
-            object reply = Serve("[1, 2]", DBM.GetRepose, out string[] seen);
+            object reply = Serve("[1, 2]", DBM.GetResponse, out string[] seen);
 
             Assert.Equal("GET", seen[0]);
             Assert.Equal(new[] { 1, 2 }, ((JArray)reply).ToObject<int[]>());
         }
 
         [Fact]
-        public void A_reply_that_is_not_JSON_or_no_answer_gives_null_from_PostService_and_an_empty_string_from_GetRepose()
+        public void A_reply_that_is_not_JSON_or_no_answer_gives_null_from_PostService_and_an_empty_string_from_GetResponse()
         {
             Assert.Null(Serve("<html>", url => DBM.PostService("x=1", url), out _));
             Assert.Null(DBM.PostService("x=1", FreeUrl()));
-            Assert.Equal("", DBM.GetRepose(FreeUrl()));
+            Assert.Equal("", DBM.GetResponse(FreeUrl()));
         }
     }
 }
