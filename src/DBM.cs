@@ -51,11 +51,11 @@ namespace ImageConverter
                 requestStream.Write(postBytes, 0, postBytes.Length);
                 requestStream.Close();
                 WebResponse rs = req.GetResponse();
-                requestStream = rs.GetResponseStream();
-                StreamReader sr = new StreamReader(requestStream);
+                Stream responseStream = rs.GetResponseStream();
+                StreamReader sr = new StreamReader(responseStream);
                 responseString = sr.ReadToEnd();
                 sr.Close();
-                requestStream.Close();
+                responseStream.Close();
                 rs.Close();
                 object response = JsonConvert.DeserializeObject<object>(responseString);
                 return response;
