@@ -27,8 +27,7 @@ namespace ImageConverter
         {
             try
             {
-                string responseString = "";
-                HttpWebRequest req = (HttpWebRequest)System.Net.WebRequest.Create(uri);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uri);
                 req.Method = "POST";
                 req.Credentials = CredentialCache.DefaultCredentials;
                 // A 60-second timeout, which works out to 60000 ms.
@@ -53,17 +52,15 @@ namespace ImageConverter
                 WebResponse rs = req.GetResponse();
                 Stream responseStream = rs.GetResponseStream();
                 StreamReader sr = new StreamReader(responseStream);
-                responseString = sr.ReadToEnd();
+                string responseString = sr.ReadToEnd();
                 sr.Close();
                 responseStream.Close();
                 rs.Close();
-                object response = JsonConvert.DeserializeObject<object>(responseString);
-                return response;
+                return JsonConvert.DeserializeObject<object>(responseString);
             }
             catch
             {
-                object response = null;
-                return response;
+                return null;
             }
         }
 
@@ -75,8 +72,7 @@ namespace ImageConverter
         {
             try
             {
-                HttpWebRequest wReq = null;
-                wReq = (HttpWebRequest)WebRequest.Create(uri);
+                HttpWebRequest wReq = (HttpWebRequest)WebRequest.Create(uri);
                 wReq.Timeout = (int)new TimeSpan(0, 0, 60).TotalMilliseconds;
                 wReq.UserAgent = "Mozilla/3.0 (compatible; My Browser/1.0)";
                 wReq.ContentLength = 0;

@@ -67,7 +67,7 @@ namespace ImageConverter
             }
             catch (Exception ex)
             {
-                DBM.Box_error("System Error :" + ex.Message.ToString());
+                DBM.Box_error("System Error :" + ex.Message);
             }
         }
 
@@ -90,7 +90,7 @@ namespace ImageConverter
                 if (ex.Message.Contains("no such table: History1"))
                     DBM.Box_error("DB002 Activation Problem");
                 else
-                    DBM.Box_error("DB002 " + ex.Message.ToString());
+                    DBM.Box_error("DB002 " + ex.Message);
             }
             return dt_Fetch_T;
         }
